@@ -92,8 +92,7 @@ public class AccountInfoPopup : Popup
 
 		_descLb.text = sb.ToString();
 
-		// _costumeIds is never cleared, so running SetupDialog again on the same instance appends
-		// the costumes again.
+		_costumeIds.Clear();
 		for (var i = 0; i < DontDestroySingleton<ResourceMgr>.Instance.costumeLoader._ids.Count; ++i)
 		{
 			var data = DontDestroySingleton<ResourceMgr>.Instance.costumeLoader.GetData(DontDestroySingleton<ResourceMgr>.Instance.costumeLoader._ids[i]);

@@ -9,7 +9,8 @@ public class IUiCtrl : MonoBehaviour
 
 	protected virtual void RegisterEvent() { }
 	protected virtual void UnregisterEvent() { }
-	protected virtual void Start() { }
+	protected virtual void Start() { Init(); }
+	protected virtual void OnDestroy() { Uninit(); }
 
 	/// <summary>
 	/// Registers listeners every time it is called, so calling it twice without Uninit in between
