@@ -19,7 +19,7 @@ public class AccountInfoPopup : Popup
 	public ItemIndex[] _itemIndices;
 
 	private int _listCount;
-	private int _itemLowCount = 5;
+	private int _itemsPerRow = 5;
 
 	private List<int> _costumeIds = new List<int>();
 
@@ -69,26 +69,26 @@ public class AccountInfoPopup : Popup
 
 		// Each gold line adds the transmigration gold percent to its own bonus, so the three gold
 		// lines include that value.
-		var reliceEnemyKillGold = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.EnemyKillGold) + DontDestroySingleton<GameMgr>.Instance.gameInfo.stageInfo.GetTransmigrationGoldPercent();
-		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_kill_gold"), reliceEnemyKillGold));
+		var enemyKillGold = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.EnemyKillGold) + DontDestroySingleton<GameMgr>.Instance.gameInfo.stageInfo.GetTransmigrationGoldPercent();
+		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_kill_gold"), enemyKillGold));
 
-		var reliceTouchGold = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.TouchGold) + DontDestroySingleton<GameMgr>.Instance.gameInfo.stageInfo.GetTransmigrationGoldPercent();
-		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_touch_gold"), reliceTouchGold));
+		var touchGold = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.TouchGold) + DontDestroySingleton<GameMgr>.Instance.gameInfo.stageInfo.GetTransmigrationGoldPercent();
+		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_touch_gold"), touchGold));
 
-		var reliceBackgroundGold = DontDestroySingleton<GameMgr>.Instance.gameInfo.commanderInfo.GetGoldPercentValue(CommanderFunctionType.GoldBackground) + DontDestroySingleton<GameMgr>.Instance.gameInfo.stageInfo.GetTransmigrationGoldPercent();
-		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_back_gold"), reliceBackgroundGold));
+		var backgroundGold = DontDestroySingleton<GameMgr>.Instance.gameInfo.commanderInfo.GetGoldPercentValue(CommanderFunctionType.GoldBackground) + DontDestroySingleton<GameMgr>.Instance.gameInfo.stageInfo.GetTransmigrationGoldPercent();
+		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_back_gold"), backgroundGold));
 
 		val = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.GradeUpItem);
 		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_grade_item"), val));
 
-		var abililiyUpItem = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.AbilityUpItem);
-		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_ability_item"), abililiyUpItem));
+		var abilityUpItem = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.AbilityUpItem);
+		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_ability_item"), abilityUpItem));
 
 		val = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.GradeUpItemExplore);
 		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_grade_item_explore"), val));
 
-		abililiyUpItem = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.AbilityUpItemExplore);
-		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_ability_item_explore"), abililiyUpItem));
+		abilityUpItem = DontDestroySingleton<GameMgr>.Instance.gameInfo.relicInfo.GetAccumValue(RelicType.AbilityUpItemExplore);
+		sb.Append(string.Format(ResourceMgr.GetCapt("option_account_info_ability_item_explore"), abilityUpItem));
 
 		_descLb.text = sb.ToString();
 
@@ -101,14 +101,14 @@ public class AccountInfoPopup : Popup
 		}
 		_listCount = _costumeIds.Count + _itemIndices.Length;
 
-		// Rows are _itemLowCount wide, and minIndex is negative because rows grow downward. For
+		// Rows are _itemsPerRow wide, and minIndex is negative because rows grow downward. For
 		// example, 12 entries give rows 0 to -2, while 10 give rows 0 to -1.
-		int warpCount = _listCount / _itemLowCount;
-		int remainder = _listCount % _itemLowCount;
+		int lastRow = _listCount / _itemsPerRow;
+		int remainder = _listCount % _itemsPerRow;
 		if (remainder == 0)
-			--warpCount;
-		_uiWarp.onInitializeItem = new UIWrapContent.OnInitializeItem(OnInitializeItem);
-		_uiWarp.minIndex = -warpCount;
+			--lastRow;
+		_uiWarp.onInitializeItem = OnInitializeItem;
+		_uiWarp.minIndex = -lastRow;
 
 		_uiWarp.SortBasedOnScrollMovement();
 		_scrollView.ResetPosition();
@@ -130,7 +130,7 @@ public class AccountInfoPopup : Popup
 			var item = itemLoader._itemList[i].GetComponent<AccountInfoItemListUi>();
 			// realIndex is 0 or negative, so its absolute value is the row. Row -2, slot 3 maps to
 			// entry 13. Entries past _listCount are hidden.
-			int idx = Math.Abs(realIndex) * _itemLowCount + i;
+			int idx = Math.Abs(realIndex) * _itemsPerRow + i;
 			if (idx < _listCount)
 			{
 				item.gameObject.SetActive(true);
