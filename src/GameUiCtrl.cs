@@ -103,8 +103,8 @@ public class GameUiCtrl : IUiCtrl
 		// dialog over another popup.
 		if (Input.GetKeyUp(KeyCode.Escape) && DontDestroySingleton<PopupManager>.Instance.ExistPopup() == false)
 		{
-			DontDestroySingleton<PopupManager>.Instance.ShowMsgPopup(PopupBtType.kOkCancel, "confirm_exit", (temp, closeData) => {
-				if (temp == BtResultType.kOk)
+			DontDestroySingleton<PopupManager>.Instance.ShowMsgPopup(PopupBtType.kOkCancel, "confirm_exit", (result, closeData) => {
+				if (result == BtResultType.kOk)
 					CommonUtil.Exit();
 			});
 		}
@@ -224,7 +224,7 @@ public class GameUiCtrl : IUiCtrl
 	/// three arrays must be at least as long as _panelUis. Every panel but the chosen one is
 	/// closed.
 	/// </summary>
-	private void RefreshMainPanelUi(MainMenuType mainMenuType, bool setToogle)
+	private void RefreshMainPanelUi(MainMenuType mainMenuType, bool setToggle)
 	{
 		for (int i = 0; i < _panelUis.Length; ++i)
 		{
@@ -235,7 +235,7 @@ public class GameUiCtrl : IUiCtrl
 			{
 				_panelUis[i].OpenUi();
 
-				if (setToogle)
+				if (setToggle)
 					_panelTabs[i].value = true;
 			}
 			else  
@@ -249,68 +249,68 @@ public class GameUiCtrl : IUiCtrl
 	}
 
 	#region OnClick
-	public void CommanderButton(bool setToogle = false)
+	public void CommanderButton(bool setToggle = false)
 	{
-		if (setToogle == false)
+		if (setToggle == false)
 			SoundMgr.PlayClickSound();
 
-		RefreshMainPanelUi(MainMenuType.Commander, setToogle);
+		RefreshMainPanelUi(MainMenuType.Commander, setToggle);
 	}
 
-	public void TeammateButton(bool setToogle = false)
+	public void TeammateButton(bool setToggle = false)
 	{
-		if (setToogle == false)
+		if (setToggle == false)
 			SoundMgr.PlayClickSound();
 
-		RefreshMainPanelUi(MainMenuType.Hero, setToogle);
+		RefreshMainPanelUi(MainMenuType.Hero, setToggle);
 	}
 
-	public void QuestButton(bool setToogle = false)
+	public void QuestButton(bool setToggle = false)
 	{
-		if (setToogle == false)
+		if (setToggle == false)
 			SoundMgr.PlayClickSound();
 
-		RefreshMainPanelUi(MainMenuType.Quest, setToogle);
+		RefreshMainPanelUi(MainMenuType.Quest, setToggle);
 	}
 
-	public void DungeonButton(bool setToogle = false)
+	public void DungeonButton(bool setToggle = false)
 	{
-		if (setToogle == false)
+		if (setToggle == false)
 			SoundMgr.PlayClickSound();
 
-		RefreshMainPanelUi(MainMenuType.Dungeon, setToogle);
+		RefreshMainPanelUi(MainMenuType.Dungeon, setToggle);
 	}
 
-	public void RelicButton(bool setToogle = false)
+	public void RelicButton(bool setToggle = false)
 	{    
-		if (setToogle == false)
+		if (setToggle == false)
 			SoundMgr.PlayClickSound();
 
-		RefreshMainPanelUi(MainMenuType.Relic, setToogle);
+		RefreshMainPanelUi(MainMenuType.Relic, setToggle);
 	}
 
-	public void ShopButton(bool setToogle = false)
+	public void ShopButton(bool setToggle = false)
 	{    
-		if (setToogle == false)
+		if (setToggle == false)
 			SoundMgr.PlayClickSound();
 
-		RefreshMainPanelUi(MainMenuType.Shop, setToogle);
+		RefreshMainPanelUi(MainMenuType.Shop, setToggle);
 	}
 
-	public void ExploreButton(bool setToogle = false)
+	public void ExploreButton(bool setToggle = false)
 	{
-		if (setToogle == false)
+		if (setToggle == false)
 			SoundMgr.PlayClickSound();
 
-		RefreshMainPanelUi(MainMenuType.Explore, setToogle);
+		RefreshMainPanelUi(MainMenuType.Explore, setToggle);
 	}
 
-	public void EmblemButton(bool setToogle = false)
+	public void EmblemButton(bool setToggle = false)
 	{
-		if (setToogle == false)
+		if (setToggle == false)
 			SoundMgr.PlayClickSound();
 
-		RefreshMainPanelUi(MainMenuType.Emblem, setToogle);
+		RefreshMainPanelUi(MainMenuType.Emblem, setToggle);
 	}
 
 	public void OnClickShareBt()
